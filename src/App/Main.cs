@@ -19,6 +19,28 @@ namespace GenerarFacturas.App
     /// </summary>
     public class Main
     {
+        /// <summary>
+        /// Attaches to the client and its company; on failure sets Globals.continuar and returns.
+        /// Then creates the user fields, sets the event filters, adds the menus and registers the
+        /// handlers.
+        /// </summary>
+        public Main()
+        {
+            Connect.SetApplication();
+            if (Globals.SBO_Application == null || !Connect.ConnectToCompany())
+            {
+                Globals.continuar = 1;
+                return;
+            }
+            Structure.CreateStruct();
+            Connect.SetFilters();
+            Menu.AddMenuItems();
+            Globals.SBO_Application.AppEvent += SBO_Application_AppEvent;
+            Globals.SBO_Application.MenuEvent += SBO_Application_MenuEvent;
+            Globals.SBO_Application.ItemEvent += SBO_Application_ItemEvent;
+            Globals.SBO_Application.FormDataEvent += SBO_Application_FormDataEvent;
+        }
+
         //Eventos de la Interfaz de SAP COM.
         private void SBO_Application_ItemEvent(string FormUID, ref ItemEvent pVal, out bool BubbleEvent)
         {

@@ -180,6 +180,14 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
             Globals.Release(Globals.oRec);
         }
 
+        /// <summary>
+        /// The invoice currency is the row's currency text without its padding.
+        /// </summary>
+        private static void ObtenerMoneda(string MonedaCobro, ref string CodMoneda)
+        {
+            CodMoneda = MonedaCobro.Trim();
+        }
+
         private static void EscribirGrilla(SAPbouiCOM.Form oForm)
         {
             SAPbouiCOM.Matrix MatrizEstructuras = (SAPbouiCOM.Matrix)oForm.Items.Item("Item_12").Specific;

@@ -5,14 +5,10 @@ using System.Windows.Forms;
 using SAPbobsCOM;
 using SAPbouiCOM;
 
-using GenerarFacturas.Common;
 using GenerarFacturas.App;
 
-using GenerarFacturas.GenerarFactura.Form;
-using GenerarFacturas.Common.BE;
 using System.Data.Odbc;
 using GenerarFacturas.GenerarFactura.Model;
-using GenerarFacturas.GenerarFactura.Controller;
 
 
 namespace GenerarFacturas.GenerarFactura.BusinessLogic
