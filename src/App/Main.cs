@@ -208,6 +208,7 @@ namespace GenerarFacturas.App
                         Globals.oRec.MoveNext();
                     }
                     Globals.Release(Globals.oRec);
+                    if (oTable.Rows.Count > 0) Acondicionamiento.ClassAcondic.ItemPressed2(oTable);
                 }
             }
             catch (Exception ex)
