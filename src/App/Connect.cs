@@ -84,9 +84,10 @@ namespace GenerarFacturas.App
             Globals.SBO_Application.SetFilter(Globals.oFilters);
 
             Globals.oFilter = Globals.oFilters.Add(BoEventTypes.et_ITEM_PRESSED);
-            // ITEM_PRESSED arrives only from the form type "Acond"; types without AddEx arrive
-            // from every form.
+            // ITEM_PRESSED arrives only from the form types "Acond" and "FrmImpRec"; types without
+            // AddEx arrive from every form.
             Globals.oFilter.AddEx("Acond");
+            Globals.oFilter.AddEx("FrmImpRec");
             Globals.SBO_Application.SetFilter(Globals.oFilters);
 
             Globals.oFilter = Globals.oFilters.Add(BoEventTypes.et_CLICK);

@@ -63,6 +63,14 @@ namespace GenerarFacturas.App
                     {
                         Acondicionamiento.ClassAcondic.ItemPressed(DocForm, pVal.FormType, pVal.FormTypeEx, pVal.ItemUID);
                     }
+                    if (pVal.EventType == BoEventTypes.et_ITEM_PRESSED & pVal.FormTypeEx == "FrmImpRec" & pVal.Action_Success == true)
+                    {
+                        GenerarFactura.BusinessLogic.OrdenVentaBL.ItemPressed(DocForm, pVal.FormType, pVal.FormTypeEx, pVal.ItemUID);
+                    }
+                    if (pVal.EventType == BoEventTypes.et_COMBO_SELECT & pVal.Action_Success == true)
+                    {
+                        GenerarFactura.BusinessLogic.OrdenVentaBL.ComboSelect(DocForm, pVal.FormType, pVal.FormTypeEx, pVal.ItemUID);
+                    }
 
                 }
                 catch (Exception ex)
@@ -260,6 +268,9 @@ namespace GenerarFacturas.App
                 {
                     case "Acond_1":
                         Acondicionamiento.ClassAcondic.LoadFormGenDet();
+                        break;
+                    case "ImpRec_1":
+                        GenerarFactura.BusinessLogic.OrdenVentaBL.CargarFormulario();
                         break;
      
                 }

@@ -35,6 +35,10 @@ namespace GenerarFacturas.App
                     throw er;
 
                 }
+
+                oCreationPackage.UniqueID = "ImpRec_1";
+                oCreationPackage.String = "Importar Recaudación";
+                oMenus.AddEx(oCreationPackage);
             }
             catch (Exception er)
             {

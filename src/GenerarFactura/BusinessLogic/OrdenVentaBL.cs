@@ -54,7 +54,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
         {
             // Picking a document type reloads the series combo (Item_19) with only the series for
             // that type. Quotes in the value are doubled for the SQL literal.
-            if (FormTypeEx == "FrmImpRecaudacion")
+            if (FormTypeEx == "FrmImpRec")
                 if (ItemUID == "Item_16")
                 {
                     SAPbouiCOM.ComboBox objCbx1 = (SAPbouiCOM.ComboBox)oForm.Items.Item("Item_16").Specific;
@@ -79,7 +79,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                 int lRetCode = 0;
                 int lErrCode = 0;
                 string sErrMsg = "";
-                for (int i = 1; i < m_oMatrix.VisualRowCount; i++)
+                for (int i = 1; i <= m_oMatrix.VisualRowCount; i++)
                 {
                     try
                     {
@@ -170,13 +170,14 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
             // treated as a DNI and matched against LicTradNum.
             if (CodUsuario.Trim().Length == 9 || CodUsuario.Trim().Length == 10)//Validamos codigo de usuario
             {
-                Globals.Query = "SELECT \"CardCode\" FROM \"OCRD\" WHERE \"CardCode\" = '" + CodUsuario.Replace("'", "''") + "' ";
+                Globals.Query = "SELECT \"CardCode\" FROM \"OCRD\" WHERE \"CardCode\" = '" + CodUsuario.Trim().Replace("'", "''") + "' ";
             }
             else if (CodUsuario.Trim().Length == 8)//Validamos DNI
             {
-                Globals.Query = "SELECT \"CardCode\" FROM \"OCRD\" WHERE \"LicTradNum\" = '" + CodUsuario.Replace("'", "''") + "' ";
+                Globals.Query = "SELECT \"CardCode\" FROM \"OCRD\" WHERE \"LicTradNum\" = '" + CodUsuario.Trim().Replace("'", "''") + "' ";
             }
             Globals.RunQuery(Globals.Query);
+            if (!Globals.oRec.EoF) CardCode = Globals.oRec.Fields.Item("CardCode").Value;
             Globals.Release(Globals.oRec);
         }
 

@@ -1,0 +1,53 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace GenerarFacturas.Tests
+{
+    public class RecaudacionTests
+    {
+        static readonly string BankFile = Path.Combine(AddIn.Root, "tests", "GenerarFacturas.Tests", "recaudacion.txt");
+        static readonly string[] Import = { "menu ImpRec_1", "set FrmImpRec_2 Item_3 " + BankFile, "press FrmImpRec_2 Item_7" };
+
+        [Fact]
+        public void OpenFillsTheDocumentTypesAndATypeFillsItsSeries()
+        {
+            string output = new AddIn().Run("menu ImpRec_1", "menu ImpRec_1", "combo FrmImpRec_2 Item_19 F001", "combo FrmImpRec_2 Item_16 01",
+                "combo FrmImpRec_2 Item_19 B001", "combo FrmImpRec_2 Item_19 F002", "show FrmImpRec_2 Item_19");
+            Assert.Contains("[Menu] ImpRec_1 Importar Recaudación", output);
+            Assert.Contains("[MessageBox] El formulario ya se encuentra abierto.", output);
+            // Series can be chosen only once a type is chosen, and only that type's series.
+            Assert.Equal(new[] { "F001", "B001" }, Regex.Matches(output, @"\[Error\] Combo box - (\S+)").Cast<Match>().Select(m => m.Groups[1].Value));
+            Assert.Contains("[value] F002", output);
+        }
+
+        [Fact]
+        public void ImportWritesEachDetailLineFieldsInTheirColumns()
+        {
+            var addIn = new AddIn();
+            addIn.Run(Import);
+            Assert.Equal("1|recaudacion.txt|19412345678901|20261215|D|1|45678912       |REC000000000001|JUAN PEREZ ROJAS    |PEN |150.5|20261231|20261214|1|E|0000000012345|CUOTA 01 MOTO150    |N|\n"
+                + "2|recaudacion.txt|19412345678901|20261215|D|1|C10777777      |REC000000000002|MARIA QUISPE HUAMAN |PEN |200|20270115|20261214|1|E|0000000012346|CUOTA 02 MOTO150    |N|",
+                addIn.Sql("SELECT * FROM RECAUDACIONSCT ORDER BY 1;"));
+        }
+
+        [Fact]
+        public void SearchListsTheImportedRowsOptionallyByDueDate()
+        {
+            string output = new AddIn().Run(Import.Concat(new[] { "press FrmImpRec_2 Item_4", "show FrmImpRec_2 Item_12",
+                "set FrmImpRec_2 Item_1 20270115", "press FrmImpRec_2 Item_4", "show FrmImpRec_2 Item_12" }).ToArray());
+            Assert.Equal(new[] { "45678912,C10777777", "C10777777" }, output.Split(new[] { "[rows]" }, System.StringSplitOptions.None).Skip(1)
+                .Select(block => string.Join(",", Regex.Matches(block, @"Col_4=(\S*)").Cast<Match>().Select(m => m.Groups[1].Value))));
+        }
+
+        [Fact]
+        public void CreateInvoicesMakesOneInvoicePerRowForTheCustomerByDniOrCode()
+        {
+            var addIn = new AddIn();
+            addIn.Run(Import.Concat(new[] { "press FrmImpRec_2 Item_4", "press FrmImpRec_2 Item_13" }).ToArray());
+            Assert.Equal("C10456789|2026-12-15|2026-12-31|PEN\nC10777777|2026-12-15|2027-01-15|PEN",
+                addIn.Sql("SELECT CardCode, DocDate, DocDueDate, DocCur FROM OINV WHERE DocEntry > 6 ORDER BY DocEntry;"));
+        }
+    }
+}
