@@ -201,7 +201,8 @@ namespace SAPbouiCOM
             else Console.WriteLine("[value] " + Text(specific));
         }
 
-        static string Text(object specific) => specific is CheckBox check ? (check.Checked ? "Y" : "N") : specific is ComboBox combo ? combo.Value : ((EditText)specific).Value;
+        static string Text(object specific) => specific is CheckBox check ? (check.Checked ? "Y" : "N") : specific is ComboBox combo ? combo.Value
+            : specific is Button button ? button.Caption : ((EditText)specific).Value;
 
         void MenuClick(string menuUID) => Fire(BoEventTypes.et_MENU_CLICK, null, before =>
         {

@@ -84,10 +84,13 @@ namespace GenerarFacturas.App
             Globals.SBO_Application.SetFilter(Globals.oFilters);
 
             Globals.oFilter = Globals.oFilters.Add(BoEventTypes.et_ITEM_PRESSED);
-            // ITEM_PRESSED arrives only from the form types "Acond" and "FrmImpRec"; types without
-            // AddEx arrive from every form.
+            // ITEM_PRESSED arrives only from the form types "Acond", "FrmImpRec", "139", "142" and
+            // "1470000200"; types without AddEx arrive from every form.
             Globals.oFilter.AddEx("Acond");
             Globals.oFilter.AddEx("FrmImpRec");
+            Globals.oFilter.AddEx("139");
+            Globals.oFilter.AddEx("142");
+            Globals.oFilter.AddEx("1470000200");
             Globals.SBO_Application.SetFilter(Globals.oFilters);
 
             Globals.oFilter = Globals.oFilters.Add(BoEventTypes.et_CLICK);

@@ -71,6 +71,28 @@ namespace GenerarFacturas.App
                     {
                         GenerarFactura.BusinessLogic.OrdenVentaBL.ComboSelect(DocForm, pVal.FormType, pVal.FormTypeEx, pVal.ItemUID);
                     }
+                    // The sales and purchase order forms get their "Generar Boleta" button when they
+                    // load; its press, and the press on the purchase-request draft, run the process.
+                    if (pVal.EventType == BoEventTypes.et_FORM_LOAD & pVal.FormTypeEx == "139" & pVal.Action_Success == true)
+                    {
+                        GenerarFactura.BusinessLogic.OrdenVentaBL.CrearBoton(DocForm);
+                    }
+                    if (pVal.EventType == BoEventTypes.et_FORM_LOAD & pVal.FormTypeEx == "142" & pVal.Action_Success == true)
+                    {
+                        GenerarFactura.BusinessLogic.PedidoBL.CrearBoton(DocForm);
+                    }
+                    if (pVal.EventType == BoEventTypes.et_ITEM_PRESSED & pVal.FormTypeEx == "139" & pVal.Action_Success == true)
+                    {
+                        GenerarFactura.BusinessLogic.OrdenVentaBL.Ejecutar(DocForm, pVal.FormType, pVal.FormTypeEx, pVal.ItemUID, pVal.FormTypeCount);
+                    }
+                    if (pVal.EventType == BoEventTypes.et_ITEM_PRESSED & pVal.FormTypeEx == "142" & pVal.Action_Success == true)
+                    {
+                        GenerarFactura.BusinessLogic.PedidoBL.Ejecutar(DocForm, pVal.FormType, pVal.FormTypeEx, pVal.ItemUID, pVal.FormTypeCount);
+                    }
+                    if (pVal.EventType == BoEventTypes.et_ITEM_PRESSED & pVal.FormTypeEx == "1470000200" & pVal.Action_Success == true)
+                    {
+                        GenerarFactura.BusinessLogic.SalidaAutomaticaBL.Ejecutar(DocForm, pVal.FormType, pVal.FormTypeEx, pVal.ItemUID, pVal.FormTypeCount);
+                    }
 
                 }
                 catch (Exception ex)
@@ -100,6 +122,16 @@ namespace GenerarFacturas.App
             try
             {
                 SAPbouiCOM.Form DocForm = Globals.SBO_Application.Forms.Item(BusinessObjectInfo.FormUID);
+
+                // A sales (139) or purchase (142) order loaded on screen: its DocEntry is the one that
+                // the "Generar Boleta" buttons process.
+                if ((BusinessObjectInfo.FormTypeEx == "139" | BusinessObjectInfo.FormTypeEx == "142") & BusinessObjectInfo.EventType == BoEventTypes.et_FORM_DATA_LOAD & BusinessObjectInfo.ActionSuccess == true)
+                {
+                    string object_key = BusinessObjectInfo.ObjectKey;
+                    string sDocEntry = object_key.Substring(object_key.IndexOf("<DocEntry>") + 10, object_key.IndexOf("</DocEntry>") - (object_key.IndexOf("<DocEntry>") + 10));
+                    if (BusinessObjectInfo.FormTypeEx == "139") Globals.DocEntryOV = sDocEntry;
+                    else Globals.DocEntryPedido = sDocEntry;
+                }
                    
                 // Acts only after the add has succeeded, so the saved document already exists when
                 // queried.
@@ -271,6 +303,9 @@ namespace GenerarFacturas.App
                         break;
                     case "ImpRec_1":
                         GenerarFactura.BusinessLogic.OrdenVentaBL.CargarFormulario();
+                        break;
+                    case "Migrar_1":
+                        GenerarFactura.BusinessLogic.PedidoBL.LoadFormMigrar();
                         break;
      
                 }

@@ -39,6 +39,10 @@ namespace GenerarFacturas.App
                 oCreationPackage.UniqueID = "ImpRec_1";
                 oCreationPackage.String = "Importar Recaudación";
                 oMenus.AddEx(oCreationPackage);
+
+                oCreationPackage.UniqueID = "Migrar_1";
+                oCreationPackage.String = "Migrar";
+                oMenus.AddEx(oCreationPackage);
             }
             catch (Exception er)
             {
