@@ -390,7 +390,6 @@ namespace SAPbouiCOM
     public class ValidValues
     {
         internal readonly List<ValidValue> List = new List<ValidValue>();
-        public int Count => List.Count;
         public void Add(string Value, string Description) { List.Add(new ValidValue { Value = Value, Description = Description }); }
     }
 
