@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace GenerarFacturas.Tests
@@ -7,9 +6,7 @@ namespace GenerarFacturas.Tests
     public class AcondicionamientoTests
     {
         // The serial numbers (Col_11) of each matrix that `show` printed, in order.
-        static string[] Serials(string output) =>
-            output.Split(new[] { "[rows]" }, System.StringSplitOptions.None).Skip(1)
-                .Select(block => string.Join(",", Regex.Matches(block, @"Col_11=(\S*)").Cast<Match>().Select(m => m.Groups[1].Value))).ToArray();
+        static string[] Serials(string output) => AddIn.Column(output, "Col_11");
 
         [Fact]
         public void OpenListsOneRowPerSerialOfThePendingInvoices()

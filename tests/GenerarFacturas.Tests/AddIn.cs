@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace GenerarFacturas.Tests
 {
@@ -25,6 +27,11 @@ namespace GenerarFacturas.Tests
             string exe = Path.Combine(Root, "src", "bin", "Debug", "net48", "GenerarFacturas.exe");
             return Exec("mono", "\"" + exe + "\" \"" + Db + "\"", string.Join("\n", commands) + "\n", out ExitCode);
         }
+
+        /// <summary>One column of each matrix that `show` printed: its values joined by commas.</summary>
+        public static string[] Column(string output, string column) =>
+            output.Split(new[] { "[rows]" }, StringSplitOptions.None).Skip(1)
+                .Select(block => string.Join(",", Regex.Matches(block, column + @"=(\S*)").Cast<Match>().Select(m => m.Groups[1].Value))).ToArray();
 
         /// <summary>Runs SQL on the company file with the sqlite3 shell; rows come back as lines of a|b|c.</summary>
         public string Sql(string sql)

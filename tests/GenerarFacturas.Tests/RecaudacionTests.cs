@@ -37,8 +37,7 @@ namespace GenerarFacturas.Tests
         {
             string output = new AddIn().Run(Import.Concat(new[] { "press FrmImpRec_2 Item_4", "show FrmImpRec_2 Item_12",
                 "set FrmImpRec_2 Item_1 20270115", "press FrmImpRec_2 Item_4", "show FrmImpRec_2 Item_12" }).ToArray());
-            Assert.Equal(new[] { "45678912,C10777777", "C10777777" }, output.Split(new[] { "[rows]" }, System.StringSplitOptions.None).Skip(1)
-                .Select(block => string.Join(",", Regex.Matches(block, @"Col_4=(\S*)").Cast<Match>().Select(m => m.Groups[1].Value))));
+            Assert.Equal(new[] { "45678912,C10777777", "C10777777" }, AddIn.Column(output, "Col_4"));
         }
 
         [Fact]
