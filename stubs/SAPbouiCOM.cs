@@ -185,9 +185,9 @@ namespace SAPbouiCOM
         void Open(string formType, string title)
         {
             var form = new Form(this, "F_" + ++opened, formType, Forms.List.Count(f => f.TypeEx == formType) + 1, title, true);
-            Forms.List.Add(form);
             Console.WriteLine("[open] " + form.UniqueID);
-            FireItem(form, BoEventTypes.et_FORM_LOAD, "");
+            // As in the client, the form is in Forms only once its FORM_LOAD before-event is through.
+            FireItem(form, BoEventTypes.et_FORM_LOAD, "", () => Forms.List.Add(form));
         }
 
         static void Show(object specific)
@@ -212,19 +212,20 @@ namespace SAPbouiCOM
             return bubble;
         });
 
-        void FireItem(Form form, BoEventTypes type, string itemUID) => Fire(type, form.TypeEx, before =>
+        void FireItem(Form form, BoEventTypes type, string itemUID, Action action = null) => Fire(type, form.TypeEx, before =>
         {
             var e = new ItemEvent { FormUID = form.UniqueID, FormTypeEx = form.TypeEx, FormType = form.Type, FormTypeCount = form.TypeCount,
                 ItemUID = itemUID, EventType = type, BeforeAction = before, Action_Success = !before };
             bool bubble = true;
             ItemEvent?.Invoke(form.UniqueID, ref e, out bubble);
             return bubble;
-        });
+        }, action);
 
-        // The before-event, then (unless a handler set BubbleEvent false) the action and the after-event.
+        // The before-event, then (unless a handler set BubbleEvent false) the action and the after-event;
+        // an event that the filters do not admit is not sent, and its action just happens.
         void Fire(BoEventTypes type, string formType, Func<bool, bool> send, Action action = null)
         {
-            if (filters != null && !filters.List.Any(f => f.Type == type && (f.FormTypes.Count == 0 || f.FormTypes.Contains(formType)))) return;
+            if (filters != null && !filters.List.Any(f => f.Type == type && (f.FormTypes.Count == 0 || f.FormTypes.Contains(formType)))) { action?.Invoke(); return; }
             bool bubble = true;
             Guard(() => bubble = send(true));
             if (!bubble) return;

@@ -44,17 +44,18 @@ namespace GenerarFacturas.App
         //Eventos de la Interfaz de SAP COM.
         private void SBO_Application_ItemEvent(string FormUID, ref ItemEvent pVal, out bool BubbleEvent)
         {
-            // BubbleEvent stays true unless an exception occurs. False makes SAP cancel its own
-            // processing of the event.
+            // BubbleEvent stays true unless an exception occurs. Only after-events reach the
+            // handlers, so the client's own processing is never cancelled, and a form that is
+            // still loading (not yet in Forms during its before-event) is never looked up.
             BubbleEvent = true;
 
-            if (pVal.FormTypeEx != "0")
+            if (pVal.FormTypeEx != "0" & pVal.BeforeAction == false)
             {
                 try
                 {
 
-                    // The form lookup runs for every event outside form type "0", so a form that
-                    // cannot be found lands in the catch below.
+                    // The form lookup runs for every after-event outside form type "0", so a form
+                    // that cannot be found lands in the catch below.
                     SAPbouiCOM.Form DocForm = Globals.SBO_Application.Forms.Item(pVal.FormUID);
 
                     // Only after-action presses (Action_Success) on the Acond form reach the
