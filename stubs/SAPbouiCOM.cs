@@ -391,7 +391,9 @@ namespace SAPbouiCOM
     public class ValidValues
     {
         internal readonly List<ValidValue> List = new List<ValidValue>();
+        public int Count => List.Count;
         public void Add(string Value, string Description) { List.Add(new ValidValue { Value = Value, Description = Description }); }
+        public void Remove(object Index, BoSearchKey SearchKey) { List.RemoveAt(Convert.ToInt32(Index)); }
     }
 
     public class ComboBox

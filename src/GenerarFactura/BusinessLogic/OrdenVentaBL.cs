@@ -110,7 +110,10 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
 
                         lRetCode = oInv.Add();
                         if (lRetCode != 0)
+                        {
                             Globals.oCompany.GetLastError(out lErrCode, out sErrMsg);
+                            throw new Exception(sErrMsg);
+                        }
                         else
                         {
                         }
@@ -290,8 +293,11 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
             System.IO.StreamReader archivo = new System.IO.StreamReader(txtDireccionArchivo.String);
             int i = 0;
             int j = 0;
+            // Only this file's groups are imported.
+            Globals.objListEstructura.Clear();
             // An empty line makes Substring(0, 1) throw. Lines starting with any other letter are
-            // ignored.
+            // ignored. The file is closed however the loop ends.
+            using (archivo)
             while ((sLinea = archivo.ReadLine()) != null)
             {
                 // An H record starts a new group and clears the detail list collected for it.
@@ -354,8 +360,8 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                     Globals.objTotalxConcepto.Filler = ObtenerCadena(sLinea.ToString(), 79, 100);
                     Globals.objTotalxConcepto.FinRegistro = ObtenerCadena(sLinea.ToString(), 179, 1);
                     Globals.objEstructura2.TotalxConc = Globals.objTotalxConcepto;
-                    // Groups are appended here. This method does not clear
-                    // Globals.objListEstructura first.
+                    // Groups are appended here, to the list cleared when the file was
+                    // opened.
                     Globals.objListEstructura.Add(Globals.objEstructura2);
                 }
                 j++;

@@ -13,12 +13,14 @@ namespace GenerarFacturas.GenerarFactura.DataAccess
     {
         internal static void CargarCombo(string Query, SAPbouiCOM.ComboBox oGroup) {
             Globals.RunQuery(Query);                                                                                                                   //correr query
+            // The combo holds only this query's values, the first of them selected.
+            while (oGroup.ValidValues.Count > 0) oGroup.ValidValues.Remove(0, SAPbouiCOM.BoSearchKey.psk_Index);
             Globals.oRec.MoveFirst();
             while (!Globals.oRec.EoF) {
                 oGroup.ValidValues.Add(Globals.oRec.Fields.Item("Code").Value, Globals.oRec.Fields.Item("Name").Value);
                 Globals.oRec.MoveNext();
             }
-            if (!Globals.oRec.EoF) {
+            if (Globals.oRec.RecordCount > 0) {
                 oGroup.Select(0, SAPbouiCOM.BoSearchKey.psk_Index);
             }
             Globals.Release(Globals.oRec);
@@ -33,7 +35,7 @@ namespace GenerarFacturas.GenerarFactura.DataAccess
                 Globals.Query =
                     " INSERT INTO \"CABECERA\" (\"ID_CABECERA\",\"TIPO_REGISTRO\",\"CUENTA_EMPRESA\",\"SECUENCIA_SERVICIO\"," +
                     "\"DOCUMENTOS\",\"TOTAL_SOLES\",\"TOTAL_DOLARES\",\"FECHA_MOVIMIENTO\",\"FILLER\",\"FIN_DE_REGISTRO\",\"MIGRADO\") " +
-                    " VALUES ((SELECT COUNT(1) +1 FROM \"CABECERA\"),'" + Escapar(objEstructura.TipoRegistro) + "','" + Escapar(objEstructura.CuentaEmpresa) +
+                    " VALUES ((SELECT IFNULL(MAX(\"ID_CABECERA\"),0) +1 FROM \"CABECERA\"),'" + Escapar(objEstructura.TipoRegistro) + "','" + Escapar(objEstructura.CuentaEmpresa) +
                     "'," + objEstructura.SecuenciaServicio + "," + objEstructura.Documentos + ",TO_DECIMAL(" + objEstructura.TotalSoles +
                     ",13,2),TO_DECIMAL(" + objEstructura.TotalDolares + ",10,2),'" + Escapar(objEstructura.FechaMovimiento) + "','" + Escapar(objEstructura.Filler) + "','" + Escapar(objEstructura.FinRegistro) + "','N')  ";
                 Console.WriteLine("{0}", Globals.Query);
@@ -52,7 +54,7 @@ namespace GenerarFacturas.GenerarFactura.DataAccess
                         " INSERT INTO \"DETALLE\" (\"ID_DETALLE\",\"TIPO_REGISTRO\",\"CUENTA_EMPRESA\",\"SECUENCIA_SERVICIO\",\"CODIGO_USUARIO\"," +
                         "\"NUMERO_RECIBO\",\"NOMBRE_USUARIO\",\"MONEDA_COBRO\",\"IMPORTE_1\",\"IMPORTE_2\",\"IMPORTE_3\",\"IMPORTE_4\",\"IMPORTE_5\",\"IMPORTE_6_MORA\"," +
                         "\"FECHA_VENCIMIENTO\",\"FECHA_PAGO\",\"TIPO_PAGO\",\"MEDIO_PAGO\",\"NUMERO_OPERACION\",\"REFERENCIA_COBRO\",\"FILLER\",\"FIN_DE_REGISTRO\",\"MIGRADO\") " +
-                        " VALUES ((SELECT COUNT(1) +1 FROM \"DETALLE\"),'" + Escapar(estructura.Detalle[i].TipoRegistro) + "','" + Escapar(estructura.Detalle[i].CuentaEmpresa) + "'," + estructura.Detalle[i].SecuenciaServicio +
+                        " VALUES ((SELECT IFNULL(MAX(\"ID_DETALLE\"),0) +1 FROM \"DETALLE\"),'" + Escapar(estructura.Detalle[i].TipoRegistro) + "','" + Escapar(estructura.Detalle[i].CuentaEmpresa) + "'," + estructura.Detalle[i].SecuenciaServicio +
                         ",'" + Escapar(estructura.Detalle[i].CodigoUsuario) + "','" + Escapar(estructura.Detalle[i].NumeroRecibo) + "','" + Escapar(estructura.Detalle[i].NombreUsuario) + "','" + Escapar(estructura.Detalle[i].MonedaCobro) + "'," +
                         "TO_DECIMAL(" + estructura.Detalle[i].Importe1 + ",7,2),TO_DECIMAL(" + estructura.Detalle[i].Importe2 + ",7,2),TO_DECIMAL(" + estructura.Detalle[i].Importe3 + ",7,2),TO_DECIMAL(" + estructura.Detalle[i].Importe4 + ",7,2)," +
                         "TO_DECIMAL(" + estructura.Detalle[i].Importe5 + ",7,2),TO_DECIMAL(" + estructura.Detalle[i].Importe6oMora + ",7,2),'" + Escapar(estructura.Detalle[i].FechaVencimiento) + "','" + Escapar(estructura.Detalle[i].FechaPago) + "',"+
@@ -72,7 +74,7 @@ namespace GenerarFacturas.GenerarFactura.DataAccess
                 Globals.Query =
                    " INSERT INTO \"TOTALES_POR_CONCEPTO\" (\"ID_TOTALES_POR_CONCEPTO\",\"TIPO_REGISTRO\",\"CUENTA_EMPRESA\",\"SECUENCIA_SERVICIO\",\"CODIGO_CONCEPTO\"," +
                    "\"DESCRIPCION_CONCEPTO\",\"CUENTA_ABONO\",\"IMPORTE\",\"FILLER\",\"FIN_DE_REGISTRO\",\"MIGRADO\") " +
-                   " VALUES ((SELECT COUNT(1) +1 FROM \"TOTALES_POR_CONCEPTO\"),'" + Escapar(estructura.TotalxConc.TipoRegistro) + "','" + Escapar(estructura.TotalxConc.CuentaEmpresa) + "'," + estructura.TotalxConc.SecuenciaServicio + "," +
+                   " VALUES ((SELECT IFNULL(MAX(\"ID_TOTALES_POR_CONCEPTO\"),0) +1 FROM \"TOTALES_POR_CONCEPTO\"),'" + Escapar(estructura.TotalxConc.TipoRegistro) + "','" + Escapar(estructura.TotalxConc.CuentaEmpresa) + "'," + estructura.TotalxConc.SecuenciaServicio + "," +
                    "" + estructura.TotalxConc.CodigoConcepto + ",'" + Escapar(estructura.TotalxConc.DescripcionConcepto) + "','" + Escapar(estructura.TotalxConc.CuentaAbono) + "',TO_DECIMAL(" + estructura.TotalxConc.Importe + ",13,2),'" + Escapar(estructura.TotalxConc.Filler) + "',"+
                     "'" + Escapar(estructura.TotalxConc.FinRegistro) + "','N')  ";
                 Console.WriteLine("{0}", Globals.Query);
@@ -91,7 +93,7 @@ namespace GenerarFacturas.GenerarFactura.DataAccess
                     Globals.Query =
                         " INSERT INTO \"CABECERA\" (\"ID_CABECERA\",\"TIPO_REGISTRO\",\"CUENTA_EMPRESA\",\"SECUENCIA_SERVICIO\"," +
                         "\"DOCUMENTOS\",\"TOTAL_SOLES\",\"TOTAL_DOLARES\",\"FECHA_MOVIMIENTO\",\"FILLER\",\"FIN_DE_REGISTRO\",\"MIGRADO\") "+
-                        " VALUES ((SELECT COUNT(1) +1 FROM \"CABECERA\"),'" + Escapar(objLstEstructura[i].TipoRegistro) + "','" + Escapar(objLstEstructura[i].CuentaEmpresa) + 
+                        " VALUES ((SELECT IFNULL(MAX(\"ID_CABECERA\"),0) +1 FROM \"CABECERA\"),'" + Escapar(objLstEstructura[i].TipoRegistro) + "','" + Escapar(objLstEstructura[i].CuentaEmpresa) + 
                         "'," + objLstEstructura[i].SecuenciaServicio + "," + objLstEstructura[i].Documentos + ",TO_DECIMAL(" + objLstEstructura[i].TotalSoles +
                         ",13,2),TO_DECIMAL(" + objLstEstructura[i].TotalDolares + ",10,2),'" + Escapar(objLstEstructura[i].FechaMovimiento) + "','" + Escapar(objLstEstructura[i].Filler) + "','" + Escapar(objLstEstructura[i].FinRegistro) + "','N')  ";
                     Globals.RunQuery(Globals.Query);
@@ -102,7 +104,7 @@ namespace GenerarFacturas.GenerarFactura.DataAccess
                             " INSERT INTO \"DETALLE\" (\"ID_DETALLE\",\"TIPO_REGISTRO\",\"CUENTA_EMPRESA\",\"SECUENCIA_SERVICIO\",\"CODIGO_USUARIO\"," +
                             "\"NUMERO_RECIBO\",\"NOMBRE_USUARIO\",\"MONEDA_COBRO\",\"IMPORTE_1\",\"IMPORTE_2\",\"IMPORTE_3\",\"IMPORTE_4\",\"IMPORTE_5\",\"IMPORTE_6_MORA\"," +
                             "\"FECHA_VENCIMIENTO\",\"FECHA_PAGO\",\"TIPO_PAGO\",\"MEDIO_PAGO\",\"NUMERO_OPERACION\",\"REFERENCIA_COBRO\",\"FILLER\",\"FIN_DE_REGISTRO\",\"MIGRADO\") " +
-                            " VALUES ((SELECT COUNT(1) +1 FROM \"DETALLE\"),'" + Escapar(objLstEstructura[i].Detalle[j].TipoRegistro) + "','" + Escapar(objLstEstructura[i].Detalle[j].CuentaEmpresa) + "'," + objLstEstructura[i].Detalle[j].SecuenciaServicio +
+                            " VALUES ((SELECT IFNULL(MAX(\"ID_DETALLE\"),0) +1 FROM \"DETALLE\"),'" + Escapar(objLstEstructura[i].Detalle[j].TipoRegistro) + "','" + Escapar(objLstEstructura[i].Detalle[j].CuentaEmpresa) + "'," + objLstEstructura[i].Detalle[j].SecuenciaServicio +
                             ",'" + Escapar(objLstEstructura[i].Detalle[j].CodigoUsuario) + "','" + Escapar(objLstEstructura[i].Detalle[j].NumeroRecibo) + "','" + Escapar(objLstEstructura[i].Detalle[j].NombreUsuario) + "','" + Escapar(objLstEstructura[i].Detalle[j].MonedaCobro) + "'," +
                             "TO_DECIMAL(" + objLstEstructura[i].Detalle[j].Importe1 + ",7,2),TO_DECIMAL(" + objLstEstructura[i].Detalle[j].Importe2 + ",7,2),TO_DECIMAL(" + objLstEstructura[i].Detalle[j].Importe3 + ",7,2),TO_DECIMAL(" + objLstEstructura[i].Detalle[j].Importe4 + ",7,2)," +
                             "TO_DECIMAL(" + objLstEstructura[i].Detalle[j].Importe5 + ",7,2),TO_DECIMAL(" + objLstEstructura[i].Detalle[j].Importe6oMora + ",7,2),'" + Escapar(objLstEstructura[i].Detalle[j].FechaVencimiento) + "','" + Escapar(objLstEstructura[i].Detalle[j].FechaPago) + "'," +
@@ -116,7 +118,7 @@ namespace GenerarFacturas.GenerarFactura.DataAccess
                     Globals.Query =
                        " INSERT INTO \"TOTALES_POR_CONCEPTO\" (\"ID_TOTALES_POR_CONCEPTO\",\"TIPO_REGISTRO\",\"CUENTA_EMPRESA\",\"SECUENCIA_SERVICIO\",\"CODIGO_CONCEPTO\"," +
                        "\"DESCRIPCION_CONCEPTO\",\"CUENTA_ABONO\",\"IMPORTE\",\"FILLER\",\"FIN_DE_REGISTRO\",\"MIGRADO\") " +
-                       " VALUES ((SELECT COUNT(1) +1 FROM \"TOTALES_POR_CONCEPTO\"),'" + Escapar(objLstEstructura[i].TotalxConc.TipoRegistro) + "','" + Escapar(objLstEstructura[i].TotalxConc.CuentaEmpresa) + "'," + objLstEstructura[i].TotalxConc.SecuenciaServicio + "," +
+                       " VALUES ((SELECT IFNULL(MAX(\"ID_TOTALES_POR_CONCEPTO\"),0) +1 FROM \"TOTALES_POR_CONCEPTO\"),'" + Escapar(objLstEstructura[i].TotalxConc.TipoRegistro) + "','" + Escapar(objLstEstructura[i].TotalxConc.CuentaEmpresa) + "'," + objLstEstructura[i].TotalxConc.SecuenciaServicio + "," +
                        "" + objLstEstructura[i].TotalxConc.CodigoConcepto + ",'" + Escapar(objLstEstructura[i].TotalxConc.DescripcionConcepto) + "','" + Escapar(objLstEstructura[i].TotalxConc.CuentaAbono) + "',TO_DECIMAL(" + objLstEstructura[i].TotalxConc.Importe + ",13,2),'" + Escapar(objLstEstructura[i].TotalxConc.Filler) + "'," +
                         "'" + Escapar(objLstEstructura[i].TotalxConc.FinRegistro) + "','N')  " ;
                     Globals.RunQuery(Globals.Query);
@@ -190,7 +192,7 @@ namespace GenerarFacturas.GenerarFactura.DataAccess
                         " INSERT INTO \"RECAUDACIONSCT\" (\"ID_RECAUDACIONSCT\",\"NOMBRE_ARCHIVO\",\"CUENTA_EMPRESA\",\"FECHA_MOVIMIENTO\",\"TIPO_REGISTRO\"," +
                         "\"SECUENCIA_SERVICIO\",\"CODIGO_USUARIO\",\"NUMERO_RECIBO\",\"NOMBRE_USUARIO\",\"MONEDA_COBRO\",\"IMPORTE_1\",\"FECHA_VENCIMIENTO\"," +
                         "\"FECHA_PAGO\",\"TIPO_PAGO\",\"MEDIO_PAGO\",\"NUMERO_OPERACION\",\"REFERENCIA_COBRO\",\"FLAG_MIGRADO_SAP\",\"MSJ_MIGRADO_SAP\") " +
-                        " VALUES ((SELECT COUNT(1) +1 FROM \"RECAUDACIONSCT\"),'" + Escapar(NombreArchivo) + "','" + Escapar(objLstEstructura[0].CuentaEmpresa) + "','" + Escapar(objLstEstructura[0].FechaMovimiento) + "'," +
+                        " VALUES ((SELECT IFNULL(MAX(\"ID_RECAUDACIONSCT\"),0) +1 FROM \"RECAUDACIONSCT\"),'" + Escapar(NombreArchivo) + "','" + Escapar(objLstEstructura[i].CuentaEmpresa) + "','" + Escapar(objLstEstructura[i].FechaMovimiento) + "'," +
                    "'" + Escapar(objLstEstructura[i].Detalle[j].TipoRegistro) + "'," +
                    "" + objLstEstructura[i].Detalle[j].SecuenciaServicio + ",'" + Escapar(objLstEstructura[i].Detalle[j].CodigoUsuario) + "'," +
                    "'" + Escapar(objLstEstructura[i].Detalle[j].NumeroRecibo) + "','" + Escapar(objLstEstructura[i].Detalle[j].NombreUsuario) + "','" + Escapar(objLstEstructura[i].Detalle[j].MonedaCobro) + "'," +
