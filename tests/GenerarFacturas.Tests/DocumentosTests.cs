@@ -30,6 +30,17 @@ namespace GenerarFacturas.Tests
         }
 
         [Fact]
+        public void SalesOrderButtonStopsAtARefusedPaymentWithoutItsReceipt()
+        {
+            var addIn = new AddIn();
+            addIn.Sql("CREATE TRIGGER cierre BEFORE INSERT ON ORCT WHEN (SELECT COUNT(*) FROM ORCT) >= 3 BEGIN SELECT RAISE(ABORT, 'Periodo cerrado'); END;");
+            string output = addIn.Run(SalesOrder.Concat(new[] { "open -139 Campos de usuario", "set F_2 U_SYP_MDTD 03", "press F_1 BTN1" }).ToArray());
+            Assert.Contains("[StatusBar] SQLite Error 19: 'Periodo cerrado'.", output);
+            Assert.DoesNotContain("Proceso Concluido", output);
+            Assert.Equal("7|500.0|500.0", addIn.Sql("SELECT DocEntry, DocTotal, PaidToDate FROM OINV WHERE DocEntry > 6;"));
+        }
+
+        [Fact]
         public void SalesOrderButtonNeedsTheBoletaTypeOnTheUserFields()
         {
             var addIn = new AddIn();
@@ -50,6 +61,18 @@ namespace GenerarFacturas.Tests
             Assert.Equal("1|P20500001|2026-12-18|2026-12-31|2026-12-17|PEN|430.0", addIn.Sql("SELECT DocEntry, CardCode, DocDate, DocDueDate, TaxDate, DocCur, DocTotal FROM OPDN;"));
             Assert.Equal("Flete|350.0|6311010001|1|22|0\nEstiba|80.0|6311010004|1|22|3",
                 addIn.Sql("SELECT Dscription, LineTotal, AcctCode, BaseEntry, BaseType, BaseLine FROM PDN1 ORDER BY LineNum;"));
+        }
+
+        [Fact]
+        public void PurchaseOrderButtonReportsAFailureInsteadOfConcluding()
+        {
+            var addIn = new AddIn();
+            string output = addIn.Run("open 142 Pedido", "set F_1 4 P99999999", "set F_1 10 20261218", "set F_1 12 20261231", "set F_1 46 20261217",
+                "set F_1 64 1", "combo F_1 63 PEN", "data F_1 load 1", "press F_1 BTN2", "set F_1 4 P20500001", "set F_1 10 18/12/2026", "press F_1 BTN2");
+            Assert.Contains("[StatusBar] Invalid BP code 'P99999999'", output);
+            Assert.Contains("[StatusBar] String was not recognized as a valid DateTime.", output);
+            Assert.DoesNotContain("Proceso Concluido", output);
+            Assert.Equal("0", addIn.Sql("SELECT COUNT(*) FROM OPDN;"));
         }
 
         [Fact]

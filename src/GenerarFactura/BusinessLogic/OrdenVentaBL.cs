@@ -507,7 +507,8 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                     }
                     TotalRetencion += Retencion2;
                     // Each invoice and its payment share one transaction. A failure rolls back
-                    // only that pair, and the loop then moves on to the next part.
+                    // only that pair and stops the process with its message; the pairs made
+                    // before it stay.
                     try
                     {
                         //Factura
@@ -538,13 +539,14 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                         if (lRetCode != 0)
                         {
                             Globals.oCompany.GetLastError(out lErrCode, out sErrMsg);
+                            throw new Exception(sErrMsg);
                         }
                         else
                         {
-                            Console.WriteLine("Factura N° {0} creada TransId {1}", i, Globals.DocEntryFAC);
                             // GetNewObjectKey is read straight after a successful Add, so it holds
                             // the DocEntry of the invoice just created.
                             Globals.DocEntryFAC = Globals.oCompany.GetNewObjectKey();
+                            Console.WriteLine("Factura N° {0} creada TransId {1}", i, Globals.DocEntryFAC);
                             //Pago
                             Globals.Query2 = "SELECT \"DocEntry\",\"ObjType\",\"LineNum\",\"LineTotal\",\"Dscription\",\"AcctCode\",\"TaxCode\" FROM INV1 WHERE \"DocEntry\" = '" + Globals.DocEntryFAC + "' AND \"LineStatus\" = 'O'";
                             // Only the first returned row is read. The invoice was built with a
@@ -589,8 +591,9 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                             lRetCode = oPmn.Add();
                             if (lRetCode != 0)
                             {
-                                Console.WriteLine("ErrCode {0}  ErrMsg {1}", lErrCode, sErrMsg);
                                 Globals.oCompany.GetLastError(out lErrCode, out sErrMsg);
+                                Console.WriteLine("ErrCode {0}  ErrMsg {1}", lErrCode, sErrMsg);
+                                throw new Exception(sErrMsg);
                             }
                             else
                             {
@@ -602,6 +605,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                     catch (Exception)
                     {
                         Globals.RollBackTransaction();
+                        throw;
                     }
                 }
                 Globals.oRec.MoveNext();
@@ -676,15 +680,14 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
             }
             else
             {
-                // TSC is set to true only when both the series and the correlative number are
-                // empty.
+                // TSC is true only when both the series and the correlative number are empty.
                 if (Globals.Serie == "" && Globals.Correlativo == "")
                 {
                     Globals.TSC = true;
                 }
                 else if (Globals.Serie != "" || Globals.Correlativo != "")
                 {
-
+                    Globals.TSC = false;
                 }
             }
         }

@@ -109,22 +109,26 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                             documento.Lines.Add();
                         }
                         GC.Collect();
-                        // A nonzero result only gets its error text written to the console; the
-                        // transaction is still committed, and the user gets the same closing
-                        // message.
+                        // A nonzero result fails with its error text, like any exception below.
                         respuesta = documento.Add();
                         if (respuesta != 0)
                         {
                             Globals.oCompany.GetLastError(out codigoError, out msjError);
                             Console.WriteLine("{0}", msjError);
+                            throw new Exception(msjError);
                         }
                         Globals.CommitTransaction();
                     }
                     catch (Exception)
                     {
-                        // Any exception ends in a rollback without its message being shown, and
-                        // the same "Proceso Concluido" box still appears.
+                        // Any exception ends in a rollback and goes up to the caller, which shows
+                        // its message; "Proceso Concluido" appears only after a commit.
                         Globals.RollBackTransaction();
+                        throw;
+                    }
+                    finally
+                    {
+                        Globals.Release(documento);
                     }
                     Globals.SBO_Application.MessageBox("Proceso Concluido", 1, "Ok", "", "");
                 }
