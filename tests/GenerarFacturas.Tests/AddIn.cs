@@ -9,13 +9,15 @@ namespace GenerarFacturas.Tests
 {
     /// <summary>
     /// A fresh company file, and the built add-on started on it as the client starts it: the file's
-    /// path as its argument, client commands on standard input, in the es-PE culture.
+    /// path as its argument, client commands on standard input, in the es-PE culture unless Lang says
+    /// otherwise.
     /// </summary>
     sealed class AddIn
     {
         public static readonly string Root = FindRoot(AppDomain.CurrentDomain.BaseDirectory);
         public readonly string Db = Path.Combine(Path.GetTempPath(), "gf-" + Guid.NewGuid().ToString("N") + ".db");
         public int ExitCode;
+        public string Lang = "es_PE.UTF-8";
 
         public AddIn(string schema = null)
         {
@@ -41,14 +43,14 @@ namespace GenerarFacturas.Tests
             return output.Trim();
         }
 
-        static string Exec(string program, string arguments, string input, out int exitCode)
+        string Exec(string program, string arguments, string input, out int exitCode)
         {
             var info = new ProcessStartInfo(program, arguments)
             {
                 UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true,
                 StandardOutputEncoding = Encoding.UTF8
             };
-            info.EnvironmentVariables["LANG"] = "es_PE.UTF-8";
+            info.EnvironmentVariables["LANG"] = Lang;
             using (Process process = Process.Start(info))
             {
                 using (var stdin = new StreamWriter(process.StandardInput.BaseStream, new UTF8Encoding(false))) stdin.Write(input);

@@ -86,6 +86,14 @@ namespace GenerarFacturas.Tests
         }
 
         [Fact]
+        public void DraftIssueReadsItsDateAsDayMonthYearInAMonthFirstCulture()
+        {
+            var addIn = new AddIn { Lang = "en_US.UTF-8" };
+            addIn.Run(Draft.Concat(FlaggedLine).Concat(new[] { "press F_1 1", "set F_1 10 20261205", "press F_1 1" }).ToArray());
+            Assert.Equal("2026-12-18\n2026-12-05", addIn.Sql("SELECT DocDate FROM OIGE ORDER BY DocEntry;"));
+        }
+
+        [Fact]
         public void DraftIssuesNothingWithoutAFlaggedLineOrAnAccount()
         {
             var addIn = new AddIn();

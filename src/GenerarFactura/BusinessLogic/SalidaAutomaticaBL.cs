@@ -21,8 +21,8 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
     {
         #region "Métodos privados"
         /// <summary>
-        /// Any exception in here, including the ones thrown after showing a message, is swallowed
-        /// by the empty catch, so the caller never learns whether the goods issue was created.
+        /// Any exception in here, including the ones thrown after showing a message, ends in the
+        /// catch, which shows its message in the status bar.
         /// </summary>
         internal static void Ejecutar(SAPbouiCOM.Form oForm, int FormType, String FormTypeEx, String ItemUID, int FormTypeCount)
         {
@@ -109,6 +109,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                                         mensaje = "Se debe definir una cuenta contable para el tipo de salida '00'. Ir a la ruta\n";
                                         mensaje += "Gestión/Definiciones/Invetario/Tipo Salida Mercadería.";
                                         Globals.SBO_Application.MessageBox(mensaje);
+                                        Globals.Release(Globals.oRec);
                                         throw new Exception(mensaje);
                                     }
                                 }
@@ -117,6 +118,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                                     mensaje = "Se debe definir una cuenta contable para el tipo de salida '00'. Ir a la ruta\n";
                                     mensaje += "Gestión/Definiciones/Invetario/Tipo Salida Mercadería.";
                                     Globals.SBO_Application.MessageBox(mensaje);
+                                    Globals.Release(Globals.oRec);
                                     throw new Exception(mensaje);
                                 }
                                 Globals.Release(Globals.oRec);
@@ -124,11 +126,10 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                                 SAPbobsCOM.Documents oOIGE = (SAPbobsCOM.Documents)Globals.oCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oInventoryGenExit); // DI - API
                                 String fechalocal = oEditText.Value.ToString();
                                 // The date field holds yyyyMMdd. For example, "20240315" becomes
-                                // "15/03/2024", and Convert.ToDateTime then reads it using the
-                                // current culture's day/month order.
+                                // "15/03/2024", which is read as day/month/year in any culture.
                                 fechalocal = fechalocal.Substring(6, 2) + "/" + fechalocal.Substring(4, 2) + "/" + fechalocal.Substring(0, 4);
-                                oOIGE.DocDate = Convert.ToDateTime(fechalocal);
-                                oOIGE.TaxDate = Convert.ToDateTime(fechalocal);
+                                oOIGE.DocDate = DateTime.ParseExact(fechalocal, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+                                oOIGE.TaxDate = DateTime.ParseExact(fechalocal, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                                 oOIGE.UserFields.Fields.Item("U_SYP_MDMT").Value = "99";
                                 oOIGE.UserFields.Fields.Item("U_SYP_TPOSALME").Value = Globals.TipoSalida;
                                 oOIGE.UserFields.Fields.Item("U_SYP_ALMACENERO").Value = Globals.oCompany.UserName;
@@ -170,7 +171,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex) { Globals.SBO_Application.SetStatusBarMessage(ex.Message, SAPbouiCOM.BoMessageTime.bmt_Short, true); }
         }
         internal static void Ejecutar(String DocEntryRequerimiento)
         {
