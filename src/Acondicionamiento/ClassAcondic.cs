@@ -29,9 +29,8 @@ namespace GenerarFacturas.Acondicionamiento {
                 oCreationParams.XmlData = Globals.LoadFromXML(ref formPath);
                 oForm = Globals.SBO_Application.Forms.AddEx(oCreationParams);
                 oForm.Visible = true;
-                // This list query matches the one in RefreshMatrix, except that here the location
-                // is shown as its description from UFD1 instead of the raw field value. The first
-                // load applies no filters.
+                // This list query matches the one in RefreshMatrix, the location shown as its
+                // description from UFD1. The first load applies no filters.
                 Globals.Query = "SELECT DISTINCT 'N' AS \"Check\", OI.\"CardCode\", OI.\"CardName\", \"U_SELVOLIN_NROFILE\", OI.\"DocEntry\", \"NumAtCard\", OS.\"ItemCode\", ";
                 Globals.Query += "\n UF.\"Descr\" AS \"Ubicación\", OS.\"MnfSerial\" AS \"Placa\", OS.\"DistNumber\" AS \"Serie\", MC.\"Name\" AS \"Color\", \"TaxDate\", OL.\"SlpName\" AS \"Vendedor\", ";
                 Globals.Query += "\n \"DocCur\", CASE WHEN \"DocTotalFC\" = 0 THEN \"DocTotal\" ELSE \"DocTotalFC\" END AS \"Total\", ";
@@ -341,7 +340,7 @@ namespace GenerarFacturas.Acondicionamiento {
             string docN = oForm.Items.Item("docFil").Specific.value;
             string serN = oForm.Items.Item("serFil").Specific.value;
             Globals.Query = "SELECT DISTINCT 'N' AS \"Check\", OI.\"CardCode\", OI.\"CardName\", \"U_SELVOLIN_NROFILE\", OI.\"DocEntry\", \"NumAtCard\", OS.\"ItemCode\", ";
-            Globals.Query += "\n OS.\"U_SELVOLIN_UBICACION\" AS \"Ubicación\", OS.\"MnfSerial\" AS \"Placa\", OS.\"DistNumber\" AS \"Serie\", MC.\"Name\" AS \"Color\", \"TaxDate\", OL.\"SlpName\" AS \"Vendedor\", ";
+            Globals.Query += "\n UF.\"Descr\" AS \"Ubicación\", OS.\"MnfSerial\" AS \"Placa\", OS.\"DistNumber\" AS \"Serie\", MC.\"Name\" AS \"Color\", \"TaxDate\", OL.\"SlpName\" AS \"Vendedor\", ";
             Globals.Query += "\n \"DocCur\", CASE WHEN \"DocTotalFC\" = 0 THEN \"DocTotal\" ELSE \"DocTotalFC\" END AS \"Total\", ";
             Globals.Query += "\n CASE WHEN \"DocTotalFC\" = 0 THEN \"DocTotal\"-\"PaidToDate\" ELSE \"DocTotalFC\"-\"PaidFC\" END AS \"Pendiente\",  \"U_SELVOLIN_CAMPANA\" AS \"Campaña\", IFNULL(WW.\"originID\",1) AS \"originID\" ";
             Globals.Query += "\n FROM \"OINV\" OI ";
@@ -351,6 +350,7 @@ namespace GenerarFacturas.Acondicionamiento {
             Globals.Query += "\n LEFT JOIN OSLP OL ON OL.\"SlpCode\" = OI.\"SlpCode\" ";
             Globals.Query += "\n LEFT JOIN OSCO WW ON WW.\"Name\" = OI.\"U_SELVOLIN_CCTIENDA\" ";
             Globals.Query += "\n LEFT JOIN \"@SELVOLIN_MCOLOR\" MC ON MC.\"Code\" = OI.\"U_SELVOLIN_COLOR\" ";
+            Globals.Query += "\n LEFT JOIN \"UFD1\" UF ON UF.\"TableID\" = 'OSRN' AND UF.\"FieldID\" = 4 AND UF.\"FldValue\" = OS.\"U_SELVOLIN_UBICACION\" ";
             Globals.Query += "\n WHERE IFNULL(\"U_SELVOLIN_LLAMADASER\",'') = '' AND IFNULL(\"U_SELVOLIN_NROFILE\",'') <> '' AND IFNULL(OI.\"isIns\",'N') = 'Y' AND OI.CANCELED NOT IN ('Y','C')  ";
             // Each filter value passes through regexFunc to build a LIKE-style pattern, and single
             // quotes are doubled so they stay inside the SQL string literal.
