@@ -18,10 +18,10 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
         /// </summary>
         public static void CargarFormulario()
         {
-            SAPbouiCOM.Form oFromImpRec = null;
+            SAPbouiCOM.Form oFormImpRec = null;
             try
             {
-                oFromImpRec = (SAPbouiCOM.Form)Globals.SBO_Application.Forms.Item("FrmImpRec_2");
+                oFormImpRec = Globals.SBO_Application.Forms.Item("FrmImpRec_2");
                 Globals.SBO_Application.MessageBox("El formulario ya se encuentra abierto.", 1, "Ok", "", "");
             }
             catch
@@ -34,10 +34,10 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                 objFormCreationParams.UniqueID = "FrmImpRec_2";
                 string FormName = @"\ImpRecaudacion.srf";
                 objFormCreationParams.XmlData = Globals.LoadFromXML(ref FormName);
-                oFromImpRec = Globals.SBO_Application.Forms.AddEx(objFormCreationParams);
+                oFormImpRec = Globals.SBO_Application.Forms.AddEx(objFormCreationParams);
 
-                SAPbouiCOM.Matrix oMatrix = (SAPbouiCOM.Matrix)oFromImpRec.Items.Item("Item_12").Specific;
-                SAPbouiCOM.ComboBox objCbx = (SAPbouiCOM.ComboBox)oFromImpRec.Items.Item("Item_16").Specific;
+                SAPbouiCOM.Matrix oMatrix = (SAPbouiCOM.Matrix)oFormImpRec.Items.Item("Item_12").Specific;
+                SAPbouiCOM.ComboBox objCbx = (SAPbouiCOM.ComboBox)oFormImpRec.Items.Item("Item_16").Specific;
                 // The document-type combo is filled once, when the form is created.
                 Globals.Query = "SELECT \"Code\" as \"Code\", SUBSTRING(\"U_SYP_TDDD\",0,50) as \"Name\" FROM \"@SYP_TPODOC\"";
                 OrdenVentaDA.CargarCombo(Globals.Query, objCbx);
@@ -45,9 +45,9 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
             }
             // Position and visibility are applied in both cases, so an already open form is
             // brought into view again.
-            oFromImpRec.Top = 50;
-            oFromImpRec.Left = 200;
-            oFromImpRec.Visible = true;
+            oFormImpRec.Top = 50;
+            oFormImpRec.Left = 200;
+            oFormImpRec.Visible = true;
         }
 
         internal static void ComboSelect(SAPbouiCOM.Form oForm, int FormType, string FormTypeEx, string ItemUID)
@@ -70,23 +70,19 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
             // transaction.
             if (ItemUID == "Item_13")
             {
-                SAPbouiCOM.Matrix m_oMatrix = (SAPbouiCOM.Matrix)oForm.Items.Item("Item_12").Specific;
+                SAPbouiCOM.Matrix oMatrix = (SAPbouiCOM.Matrix)oForm.Items.Item("Item_12").Specific;
                 SAPbobsCOM.Documents oInv = null;
-                SAPbobsCOM.Payments oPmn = null;
-                DateTime MultDate = DateTime.Now;
-                DateTime MultDueDate = DateTime.Now;
-                DateTime MultTaxDate = DateTime.Now;
                 int lRetCode = 0;
                 int lErrCode = 0;
                 string sErrMsg = "";
-                for (int i = 1; i <= m_oMatrix.VisualRowCount; i++)
+                for (int i = 1; i <= oMatrix.VisualRowCount; i++)
                 {
                     try
                     {
-                        string fechaPago = (((SAPbouiCOM.EditText)m_oMatrix.Columns.Item("Col_1").Cells.Item(i).Specific).Value);
-                        string monedaCobro = (((SAPbouiCOM.EditText)m_oMatrix.Columns.Item("Col_9").Cells.Item(i).Specific).Value);
-                        string importe = (((SAPbouiCOM.EditText)m_oMatrix.Columns.Item("Col_4").Cells.Item(i).Specific).Value);
-                        string cuentaEmpresa = (((SAPbouiCOM.EditText)m_oMatrix.Columns.Item("Col_7").Cells.Item(i).Specific).Value);
+                        string fechaMovimiento = (((SAPbouiCOM.EditText)oMatrix.Columns.Item("Col_1").Cells.Item(i).Specific).Value);
+                        string fechaVencimiento = (((SAPbouiCOM.EditText)oMatrix.Columns.Item("Col_9").Cells.Item(i).Specific).Value);
+                        string codigoUsuario = (((SAPbouiCOM.EditText)oMatrix.Columns.Item("Col_4").Cells.Item(i).Specific).Value);
+                        string monedaCobro = (((SAPbouiCOM.EditText)oMatrix.Columns.Item("Col_7").Cells.Item(i).Specific).Value);
                         string cardCode = null;
                         string codMoneda = null;
 
@@ -97,12 +93,12 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                         oInv.DocumentSubType = SAPbobsCOM.BoDocumentSubType.bod_None;
                         // The date columns must be in yyyyMMdd format. Any other format throws,
                         // and the catch block then rolls back and rethrows.
-                        oInv.DocDate = DateTime.ParseExact(fechaPago, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
-                        oInv.TaxDate = DateTime.ParseExact(monedaCobro, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
-                        oInv.DocDueDate = DateTime.ParseExact(monedaCobro, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
-                        ObtenerCardCode(importe, ref cardCode);
+                        oInv.DocDate = DateTime.ParseExact(fechaMovimiento, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+                        oInv.TaxDate = DateTime.ParseExact(fechaVencimiento, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+                        oInv.DocDueDate = DateTime.ParseExact(fechaVencimiento, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
+                        ObtenerCardCode(codigoUsuario, ref cardCode);
                         oInv.CardCode = cardCode;
-                        ObtenerMoneda(cuentaEmpresa, ref codMoneda);
+                        ObtenerMoneda(monedaCobro, ref codMoneda);
                         oInv.DocCurrency = codMoneda;
                         oInv.DocType = SAPbobsCOM.BoDocumentTypes.dDocument_Service;
                         oInv.Lines.Add();
@@ -130,7 +126,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
             else if (ItemUID == "Item_4")//SEARCH
             {
                 SAPbouiCOM.EditText txtFechaVencimiento = (SAPbouiCOM.EditText)oForm.Items.Item("Item_1").Specific;
-                SAPbouiCOM.Matrix m_oMatrix = (SAPbouiCOM.Matrix)oForm.Items.Item("Item_12").Specific;
+                SAPbouiCOM.Matrix oMatrix = (SAPbouiCOM.Matrix)oForm.Items.Item("Item_12").Specific;
                 string whereConcat = "";
                 // An empty due date means no filter, so every row is loaded.
                 if (txtFechaVencimiento.Value != "")
@@ -161,7 +157,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                 catch (Exception ex)
                 {
                     Globals.RollBackTransaction();
-                    Globals.Error = "Ha ocurrido un problema ." + ex.Message.ToString();
+                    Globals.Error = "Ha ocurrido un problema ." + ex.Message;
                     throw new Exception(Globals.Error);
                 }
             }
@@ -269,9 +265,9 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
         /// The third argument is a length, not an end index. For example, (sLinea, 1, 14) returns
         /// characters 1 to 14.
         /// </summary>
-        private static string ObtenerCadena(string sLinea, int iInicial, int iFinal)
+        private static string ObtenerCadena(string sLinea, int iInicial, int iLongitud)
         {
-            return sLinea.Substring(iInicial, iFinal);
+            return sLinea.Substring(iInicial, iLongitud);
         }
 
         private static void CargarClase()
@@ -286,13 +282,9 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
         private static void LeerTXT(SAPbouiCOM.Form oForm)
         {
             string sLinea;
-            System.Data.DataTable dt = new System.Data.DataTable();
             SAPbouiCOM.EditText txtDireccionArchivo = (SAPbouiCOM.EditText)oForm.Items.Item("Item_3").Specific;
-            List<string> Columns = new List<string>();
 
             System.IO.StreamReader archivo = new System.IO.StreamReader(txtDireccionArchivo.String);
-            int i = 0;
-            int j = 0;
             // Only this file's groups are imported.
             Globals.objListEstructura.Clear();
             // An empty line makes Substring(0, 1) throw. Lines starting with any other letter are
@@ -304,43 +296,43 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                 if (sLinea.Substring(0, 1) == "H")
                 {
                     Globals.objEstructura2 = new Estructura();
-                    Globals.objEstructura2.TipoRegistro = ObtenerCadena(sLinea.ToString(), 0, 1);
-                    Globals.objEstructura2.CuentaEmpresa = ObtenerCadena(sLinea.ToString(), 1, 14);
-                    Globals.objEstructura2.SecuenciaServicio = int.Parse(ObtenerCadena(sLinea.ToString(), 15, 3));
-                    Globals.objEstructura2.Documentos = int.Parse(ObtenerCadena(sLinea.ToString(), 18, 7));
+                    Globals.objEstructura2.TipoRegistro = ObtenerCadena(sLinea, 0, 1);
+                    Globals.objEstructura2.CuentaEmpresa = ObtenerCadena(sLinea, 1, 14);
+                    Globals.objEstructura2.SecuenciaServicio = int.Parse(ObtenerCadena(sLinea, 15, 3));
+                    Globals.objEstructura2.Documentos = int.Parse(ObtenerCadena(sLinea, 18, 7));
                     // The numeric fields are parsed with the current culture, so the decimal
                     // separator in the file must match it.
-                    Globals.objEstructura2.TotalSoles = double.Parse(ObtenerCadena(sLinea.ToString(), 25, 15));
-                    Globals.objEstructura2.TotalDolares = double.Parse(ObtenerCadena(sLinea.ToString(), 40, 12));
-                    Globals.objEstructura2.FechaMovimiento = ObtenerCadena(sLinea.ToString(), 52, 8);
-                    Globals.objEstructura2.Filler = ObtenerCadena(sLinea.ToString(), 60, 119);
-                    Globals.objEstructura2.FinRegistro = ObtenerCadena(sLinea.ToString(), 179, 1);
+                    Globals.objEstructura2.TotalSoles = double.Parse(ObtenerCadena(sLinea, 25, 15));
+                    Globals.objEstructura2.TotalDolares = double.Parse(ObtenerCadena(sLinea, 40, 12));
+                    Globals.objEstructura2.FechaMovimiento = ObtenerCadena(sLinea, 52, 8);
+                    Globals.objEstructura2.Filler = ObtenerCadena(sLinea, 60, 119);
+                    Globals.objEstructura2.FinRegistro = ObtenerCadena(sLinea, 179, 1);
                     Globals.objLstDetalle = new List<Detalle>();
                 }
                 else if (sLinea.Substring(0, 1) == "D")
                 {
                     Globals.objDetalle = new Detalle();
-                    Globals.objDetalle.TipoRegistro = ObtenerCadena(sLinea.ToString(), 0, 1);
-                    Globals.objDetalle.CuentaEmpresa = ObtenerCadena(sLinea.ToString(), 1, 14);
-                    Globals.objDetalle.SecuenciaServicio = int.Parse(ObtenerCadena(sLinea.ToString(), 15, 3));
-                    Globals.objDetalle.CodigoUsuario = ObtenerCadena(sLinea.ToString(), 18, 15);
-                    Globals.objDetalle.NumeroRecibo = ObtenerCadena(sLinea.ToString(), 33, 15);
-                    Globals.objDetalle.NombreUsuario = ObtenerCadena(sLinea.ToString(), 48, 20);
-                    Globals.objDetalle.MonedaCobro = ObtenerCadena(sLinea.ToString(), 68, 4);
-                    Globals.objDetalle.Importe1 = double.Parse(ObtenerCadena(sLinea.ToString(), 72, 9));
-                    Globals.objDetalle.Importe2 = double.Parse(ObtenerCadena(sLinea.ToString(), 81, 9));
-                    Globals.objDetalle.Importe3 = double.Parse(ObtenerCadena(sLinea.ToString(), 90, 9));
-                    Globals.objDetalle.Importe4 = double.Parse(ObtenerCadena(sLinea.ToString(), 99, 9));
-                    Globals.objDetalle.Importe5 = double.Parse(ObtenerCadena(sLinea.ToString(), 108, 9));
-                    Globals.objDetalle.Importe6oMora = double.Parse(ObtenerCadena(sLinea.ToString(), 117, 9));
-                    Globals.objDetalle.FechaVencimiento = ObtenerCadena(sLinea.ToString(), 126, 8);
-                    Globals.objDetalle.FechaPago = ObtenerCadena(sLinea.ToString(), 134, 8);
-                    Globals.objDetalle.TipoPago = ObtenerCadena(sLinea.ToString(), 142, 1);
-                    Globals.objDetalle.MedioPago = ObtenerCadena(sLinea.ToString(), 143, 1);
-                    Globals.objDetalle.NumeroOperacion = ObtenerCadena(sLinea.ToString(), 144, 13);
-                    Globals.objDetalle.ReferenciaCobro = ObtenerCadena(sLinea.ToString(), 157, 20);
-                    Globals.objDetalle.Filler = ObtenerCadena(sLinea.ToString(), 177, 2);
-                    Globals.objDetalle.FinRegistro = ObtenerCadena(sLinea.ToString(), 179, 1);
+                    Globals.objDetalle.TipoRegistro = ObtenerCadena(sLinea, 0, 1);
+                    Globals.objDetalle.CuentaEmpresa = ObtenerCadena(sLinea, 1, 14);
+                    Globals.objDetalle.SecuenciaServicio = int.Parse(ObtenerCadena(sLinea, 15, 3));
+                    Globals.objDetalle.CodigoUsuario = ObtenerCadena(sLinea, 18, 15);
+                    Globals.objDetalle.NumeroRecibo = ObtenerCadena(sLinea, 33, 15);
+                    Globals.objDetalle.NombreUsuario = ObtenerCadena(sLinea, 48, 20);
+                    Globals.objDetalle.MonedaCobro = ObtenerCadena(sLinea, 68, 4);
+                    Globals.objDetalle.Importe1 = double.Parse(ObtenerCadena(sLinea, 72, 9));
+                    Globals.objDetalle.Importe2 = double.Parse(ObtenerCadena(sLinea, 81, 9));
+                    Globals.objDetalle.Importe3 = double.Parse(ObtenerCadena(sLinea, 90, 9));
+                    Globals.objDetalle.Importe4 = double.Parse(ObtenerCadena(sLinea, 99, 9));
+                    Globals.objDetalle.Importe5 = double.Parse(ObtenerCadena(sLinea, 108, 9));
+                    Globals.objDetalle.Importe6oMora = double.Parse(ObtenerCadena(sLinea, 117, 9));
+                    Globals.objDetalle.FechaVencimiento = ObtenerCadena(sLinea, 126, 8);
+                    Globals.objDetalle.FechaPago = ObtenerCadena(sLinea, 134, 8);
+                    Globals.objDetalle.TipoPago = ObtenerCadena(sLinea, 142, 1);
+                    Globals.objDetalle.MedioPago = ObtenerCadena(sLinea, 143, 1);
+                    Globals.objDetalle.NumeroOperacion = ObtenerCadena(sLinea, 144, 13);
+                    Globals.objDetalle.ReferenciaCobro = ObtenerCadena(sLinea, 157, 20);
+                    Globals.objDetalle.Filler = ObtenerCadena(sLinea, 177, 2);
+                    Globals.objDetalle.FinRegistro = ObtenerCadena(sLinea, 179, 1);
                     Globals.objLstDetalle.Add(Globals.objDetalle);
                 }
                 else if (sLinea.Substring(0, 1) == "T")
@@ -350,21 +342,20 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                     // line is never added.
                     Globals.objEstructura2.Detalle = new List<Detalle>(Globals.objLstDetalle);
                     Globals.objTotalxConcepto = new TotalxConcepto();
-                    Globals.objTotalxConcepto.TipoRegistro = ObtenerCadena(sLinea.ToString(), 0, 1);
-                    Globals.objTotalxConcepto.CuentaEmpresa = ObtenerCadena(sLinea.ToString(), 1, 14);
-                    Globals.objTotalxConcepto.SecuenciaServicio = int.Parse(ObtenerCadena(sLinea.ToString(), 15, 3));
-                    Globals.objTotalxConcepto.CodigoConcepto = int.Parse(ObtenerCadena(sLinea.ToString(), 18, 2));
-                    Globals.objTotalxConcepto.DescripcionConcepto = ObtenerCadena(sLinea.ToString(), 20, 30);
-                    Globals.objTotalxConcepto.CuentaAbono = ObtenerCadena(sLinea.ToString(), 50, 14);
-                    Globals.objTotalxConcepto.Importe = double.Parse(ObtenerCadena(sLinea.ToString(), 64, 15));
-                    Globals.objTotalxConcepto.Filler = ObtenerCadena(sLinea.ToString(), 79, 100);
-                    Globals.objTotalxConcepto.FinRegistro = ObtenerCadena(sLinea.ToString(), 179, 1);
+                    Globals.objTotalxConcepto.TipoRegistro = ObtenerCadena(sLinea, 0, 1);
+                    Globals.objTotalxConcepto.CuentaEmpresa = ObtenerCadena(sLinea, 1, 14);
+                    Globals.objTotalxConcepto.SecuenciaServicio = int.Parse(ObtenerCadena(sLinea, 15, 3));
+                    Globals.objTotalxConcepto.CodigoConcepto = int.Parse(ObtenerCadena(sLinea, 18, 2));
+                    Globals.objTotalxConcepto.DescripcionConcepto = ObtenerCadena(sLinea, 20, 30);
+                    Globals.objTotalxConcepto.CuentaAbono = ObtenerCadena(sLinea, 50, 14);
+                    Globals.objTotalxConcepto.Importe = double.Parse(ObtenerCadena(sLinea, 64, 15));
+                    Globals.objTotalxConcepto.Filler = ObtenerCadena(sLinea, 79, 100);
+                    Globals.objTotalxConcepto.FinRegistro = ObtenerCadena(sLinea, 179, 1);
                     Globals.objEstructura2.TotalxConc = Globals.objTotalxConcepto;
                     // Groups are appended here, to the list cleared when the file was
                     // opened.
                     Globals.objListEstructura.Add(Globals.objEstructura2);
                 }
-                j++;
             }
             archivo.Close();
         }
