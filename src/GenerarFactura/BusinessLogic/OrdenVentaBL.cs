@@ -393,7 +393,6 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                 {
                     SAPbouiCOM.Matrix oMatrix = (SAPbouiCOM.Matrix)oForm.Items.Item("39").Specific;
                     SAPbouiCOM.EditText oCodeFactura = (SAPbouiCOM.EditText)oForm.Items.Item("4").Specific;
-                    string sCuentaContable = null;
                     Globals.objLstConfba = new List<Confba>();
                     SAPbouiCOM.ComboBox CmbIndImp = (SAPbouiCOM.ComboBox)oForm.Items.Item("10000329").Specific;
                     // The validations throw to stop the process before any invoice or payment is
@@ -430,9 +429,6 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
         {
             SAPbobsCOM.Documents oInv = null;
             SAPbobsCOM.Payments oPmn = null;
-            DateTime MultDate = DateTime.Now;
-            DateTime MultDueDate = DateTime.Now;
-            DateTime MultTaxDate = DateTime.Now;
             int lRetCode = 0;
             int lErrCode = 0;
             string sErrMsg = "";
@@ -455,14 +451,9 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
             string AcctCode;
             string TaxCode;
             int DocEntryFac;
-            int ObjTypeFac;
             int LineNumFac;
-            double LineTotalFac;
-            string DscriptionFac;
-            string AcctCodeFac;
-            string TaxCodeFac;
-            double Retencion1;
-            double Retencion2;
+            double CantidadBoletas;
+            double ImporteBoleta;
             // Globals.oRec is shared. RunQuery2 uses a separate recordset (oRec2), so the outer
             // loop over order lines is not overwritten.
             Globals.oRec.MoveFirst();
@@ -476,27 +467,27 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                 Dscription = Globals.oRec.Fields.Item("Dscription").Value.ToString();
                 AcctCode = Globals.oRec.Fields.Item("AcctCode").Value.ToString();
                 TaxCode = Globals.oRec.Fields.Item("TaxCode").Value.ToString();
-                // The order line is split into Retencion1 invoices, each at most
+                // The order line is split into CantidadBoletas invoices, each at most
                 // Globals.Retencion. For example, a LineTotal of 1000 with Retencion 350 gives
                 // ceiling(2.857) = 3 invoices.
-                Retencion1 = Math.Ceiling(Convert.ToDouble(LineTotal) / Globals.Retencion);
+                CantidadBoletas = Math.Ceiling(LineTotal / Globals.Retencion);
                 // This is the per-invoice amount, rounded to cents. In the example, 1000 / 3 =
                 // 333.33.
-                Retencion2 = Math.Round(Convert.ToDouble(LineTotal) / Retencion1, 2);
-                double TotalRetencion = 0;
-                // When LineTotal is 0, Retencion1 is 0 and the loop does not run, so no invoice is
-                // created for that line.
-                for (int i = 0; i < Retencion1; i++)
+                ImporteBoleta = Math.Round(LineTotal / CantidadBoletas, 2);
+                double TotalBoletas = 0;
+                // When LineTotal is 0, CantidadBoletas is 0 and the loop does not run, so no
+                // invoice is created for that line.
+                for (int i = 0; i < CantidadBoletas; i++)
                 {
                     Console.WriteLine("Cantidad N° {0}", i);
                     // The last invoice takes whatever has not been assigned yet, so the parts add
                     // up to LineTotal exactly. In the example the parts are 333.33, 333.33 and
                     // 333.34.
-                    if (i == Retencion1 - 1)
+                    if (i == CantidadBoletas - 1)
                     {
-                        Retencion2 = LineTotal - TotalRetencion;
+                        ImporteBoleta = LineTotal - TotalBoletas;
                     }
-                    TotalRetencion += Retencion2;
+                    TotalBoletas += ImporteBoleta;
                     // Each invoice and its payment share one transaction. A failure rolls back
                     // only that pair and stops the process with its message; the pairs made
                     // before it stay.
@@ -517,7 +508,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                         oInv.Lines.AccountCode = AcctCode;
                         oInv.Lines.ItemDescription = Dscription;
                         oInv.Lines.TaxCode = TaxCode;
-                        oInv.Lines.LineTotal = Retencion2;
+                        oInv.Lines.LineTotal = ImporteBoleta;
                         // BaseEntry, BaseType and BaseLine tie the invoice line to the open sales
                         // order line. Partial totals draw that line down.
                         oInv.Lines.BaseEntry = DocEntryOV;
@@ -545,12 +536,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                             // to.
                             Globals.RunQuery2(Globals.Query2);
                             DocEntryFac = int.Parse(Globals.oRec2.Fields.Item("DocEntry").Value.ToString());
-                            ObjTypeFac = int.Parse(Globals.oRec2.Fields.Item("ObjType").Value.ToString());
                             LineNumFac = int.Parse(Globals.oRec2.Fields.Item("LineNum").Value.ToString());
-                            LineTotalFac = double.Parse(Globals.oRec2.Fields.Item("LineTotal").Value.ToString());
-                            DscriptionFac = Globals.oRec2.Fields.Item("Dscription").Value.ToString();
-                            AcctCodeFac = Globals.oRec2.Fields.Item("AcctCode").Value.ToString();
-                            TaxCodeFac = Globals.oRec2.Fields.Item("TaxCode").Value.ToString();
                             Globals.Release2(Globals.oRec2);
                             oPmn = (SAPbobsCOM.Payments)Globals.oCompany.GetBusinessObject(BoObjectTypes.oIncomingPayments);
                             oPmn.DocTypte = SAPbobsCOM.BoRcptTypes.rCustomer;
@@ -560,7 +546,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                             // The payment is a bank transfer for exactly the invoice amount, so
                             // each invoice is fully settled by its own payment.
                             oPmn.TransferAccount = "1041010001";
-                            oPmn.TransferSum = Retencion2;
+                            oPmn.TransferSum = ImporteBoleta;
                             oPmn.DocDate = DateTime.Now;
                             oPmn.TaxDate = DateTime.Now;
                             oPmn.TransferDate = DateTime.Now;
@@ -574,8 +560,8 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                             oPmn.Invoices.DocLine = LineNumFac;
                             // SumApplied and AppliedFC both equal the transfer sum, which keeps
                             // the payment and the applied amount equal.
-                            oPmn.Invoices.SumApplied = Retencion2;
-                            oPmn.Invoices.AppliedFC = Retencion2;
+                            oPmn.Invoices.SumApplied = ImporteBoleta;
+                            oPmn.Invoices.AppliedFC = ImporteBoleta;
                             oPmn.Invoices.Add();
                             GC.Collect();
 
