@@ -22,13 +22,13 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
             {
                 try
                 {
-                    Item ItemPrueba = oForm.Items.Add("BTN2", BoFormItemTypes.it_BUTTON);
-                    ItemPrueba.Left = 150;
-                    ItemPrueba.Top = 540;
-                    ItemPrueba.Width = 100;
-                    ItemPrueba.Height = 20;
-                    Button ButtonPrueba = ItemPrueba.Specific;
-                    ButtonPrueba.Caption = "Generar Boleta";
+                    Item ItemBoton = oForm.Items.Add("BTN2", BoFormItemTypes.it_BUTTON);
+                    ItemBoton.Left = 150;
+                    ItemBoton.Top = 540;
+                    ItemBoton.Width = 100;
+                    ItemBoton.Height = 20;
+                    Button Boton = ItemBoton.Specific;
+                    Boton.Caption = "Generar Boleta";
                 }
                 catch (Exception ex)
                 {

@@ -38,7 +38,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                         int TypeForm = FormType * -1;
                         SAPbouiCOM.Form oFormaux = Globals.SBO_Application.Forms.GetFormByTypeAndCount(TypeForm, FormTypeCount);
                         SAPbouiCOM.ComboBox oComboBoxTreq = oFormaux.Items.Item("U_SYP_TREQUE").Specific;
-                        SAPbouiCOM.EditText oEditText = oForm.Items.Item("10").Specific;
+                        SAPbouiCOM.EditText oEditTextFecha = oForm.Items.Item("10").Specific;
                         SAPbouiCOM.EditText oEditTextReqB = oForm.Items.Item("8").Specific;
                         if (oComboBoxTreq.Selected.Value == "Interno") //Compra Interna (Salida Automática)
                         {
@@ -74,8 +74,8 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                                         // The quantity text is parsed as a decimal here and again
                                         // as a double for the line. Both parses use the current
                                         // culture, and a non-numeric cell throws.
-                                        decimal cantidad = decimal.Parse(((SAPbouiCOM.EditText)oMatrix.Columns.Item("11").Cells.Item(i).Specific).Value.ToString());
-                                        oreg.Quantity = double.Parse(((SAPbouiCOM.EditText)oMatrix.Columns.Item("11").Cells.Item(i).Specific).Value.ToString());
+                                        decimal cantidad = decimal.Parse(((SAPbouiCOM.EditText)oMatrix.Columns.Item("11").Cells.Item(i).Specific).Value);
+                                        oreg.Quantity = double.Parse(((SAPbouiCOM.EditText)oMatrix.Columns.Item("11").Cells.Item(i).Specific).Value);
                                         oreg.ItemCode = ItemCode;
                                         oreg.Dscription = ((SAPbouiCOM.EditText)oMatrix.Columns.Item("3").Cells.Item(i).Specific).Value;
                                         oreg.WhsCode = ((SAPbouiCOM.EditText)oMatrix.Columns.Item("24").Cells.Item(i).Specific).Value;
@@ -124,7 +124,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                                 Globals.Release(Globals.oRec);
 
                                 SAPbobsCOM.Documents oOIGE = (SAPbobsCOM.Documents)Globals.oCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oInventoryGenExit); // DI - API
-                                String fechalocal = oEditText.Value.ToString();
+                                String fechalocal = oEditTextFecha.Value;
                                 // The date field holds yyyyMMdd. For example, "20240315" becomes
                                 // "15/03/2024", which is read as day/month/year in any culture.
                                 fechalocal = fechalocal.Substring(6, 2) + "/" + fechalocal.Substring(4, 2) + "/" + fechalocal.Substring(0, 4);
@@ -134,13 +134,12 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                                 oOIGE.UserFields.Fields.Item("U_SYP_TPOSALME").Value = Globals.TipoSalida;
                                 oOIGE.UserFields.Fields.Item("U_SYP_ALMACENERO").Value = Globals.oCompany.UserName;
                                 oOIGE.UserFields.Fields.Item("U_SYP_SOLICITANTE").Value = "99";
-                                oOIGE.UserFields.Fields.Item("U_SYP_REQBASE").Value = oEditTextReqB.Value.ToString();
+                                oOIGE.UserFields.Fields.Item("U_SYP_REQBASE").Value = oEditTextReqB.Value;
                                 // The first line object is already present when the document is
                                 // created. Lines.Add() appends a new empty line after each item is
                                 // filled, so the document ends with one trailing empty line.
-                                foreach (IGE1 ObjIGEk in oIGE1)
+                                foreach (IGE1 oIGEk in oIGE1)
                                 {
-                                    IGE1 oIGEk = ObjIGEk;
                                     oOIGE.Lines.ItemCode = oIGEk.ItemCode;
                                     oOIGE.Lines.ItemDescription = oIGEk.Dscription;
                                     oOIGE.Lines.Quantity = oIGEk.Quantity;
