@@ -412,14 +412,14 @@ namespace GenerarFacturas.Acondicionamiento {
         }
 
         static void LoadMatrix(SAPbouiCOM.Form oForm, string Query) {
-            Matrix mtxDateSearch = oForm.Items.Item("Item_2").Specific;
+            Matrix oMatrix = oForm.Items.Item("Item_2").Specific;
             
-            var col = mtxDateSearch.Columns.Item("Col_0");
+            var col = oMatrix.Columns.Item("Col_0");
             // The Col_0 link opens the invoice identified by the DocEntry bound to it.
             var linkedButton = (SAPbouiCOM.LinkedButton)col.ExtendedObject;
             linkedButton.LinkedObject = SAPbouiCOM.BoLinkedObject.lf_Invoice;
 
-            Column oColumn = mtxDateSearch.Columns.Item("Col_1");
+            Column oColumn = oMatrix.Columns.Item("Col_1");
             // Col_1 is hidden but still bound, because the processing code reads the customer code
             // from it.
             oColumn.Visible = false;
@@ -430,29 +430,29 @@ namespace GenerarFacturas.Acondicionamiento {
             // call.
             oDataTable.ExecuteQuery(Query);
 
-            mtxDateSearch.Columns.Item("Col_7").DataBind.Bind("DT_0", "Check");
-            mtxDateSearch.Columns.Item("Col_1").DataBind.Bind("DT_0", "CardCode");
-            mtxDateSearch.Columns.Item("Col_2").DataBind.Bind("DT_0", "CardName");
-            mtxDateSearch.Columns.Item("Col_8").DataBind.Bind("DT_0", "U_SELVOLIN_NROFILE");
-            mtxDateSearch.Columns.Item("Col_0").DataBind.Bind("DT_0", "DocEntry");
-            mtxDateSearch.Columns.Item("Col_3").DataBind.Bind("DT_0", "NumAtCard");
-            mtxDateSearch.Columns.Item("Col_16").DataBind.Bind("DT_0", "ItemCode");
-            mtxDateSearch.Columns.Item("Col_9").DataBind.Bind("DT_0", "Ubicación");
-            mtxDateSearch.Columns.Item("Col_10").DataBind.Bind("DT_0", "Placa");
-            mtxDateSearch.Columns.Item("Col_11").DataBind.Bind("DT_0", "Serie");
-            mtxDateSearch.Columns.Item("Col_12").DataBind.Bind("DT_0", "Color");
-            mtxDateSearch.Columns.Item("Col_13").DataBind.Bind("DT_0", "TaxDate");
-            mtxDateSearch.Columns.Item("Col_14").DataBind.Bind("DT_0", "Vendedor");
-            mtxDateSearch.Columns.Item("Col_4").DataBind.Bind("DT_0", "DocCur");
-            mtxDateSearch.Columns.Item("Col_5").DataBind.Bind("DT_0", "Total");
-            mtxDateSearch.Columns.Item("Col_6").DataBind.Bind("DT_0", "Pendiente");
-            mtxDateSearch.Columns.Item("Col_15").DataBind.Bind("DT_0", "Campaña");
-            mtxDateSearch.Columns.Item("Col_17").DataBind.Bind("DT_0", "originID");
+            oMatrix.Columns.Item("Col_7").DataBind.Bind("DT_0", "Check");
+            oMatrix.Columns.Item("Col_1").DataBind.Bind("DT_0", "CardCode");
+            oMatrix.Columns.Item("Col_2").DataBind.Bind("DT_0", "CardName");
+            oMatrix.Columns.Item("Col_8").DataBind.Bind("DT_0", "U_SELVOLIN_NROFILE");
+            oMatrix.Columns.Item("Col_0").DataBind.Bind("DT_0", "DocEntry");
+            oMatrix.Columns.Item("Col_3").DataBind.Bind("DT_0", "NumAtCard");
+            oMatrix.Columns.Item("Col_16").DataBind.Bind("DT_0", "ItemCode");
+            oMatrix.Columns.Item("Col_9").DataBind.Bind("DT_0", "Ubicación");
+            oMatrix.Columns.Item("Col_10").DataBind.Bind("DT_0", "Placa");
+            oMatrix.Columns.Item("Col_11").DataBind.Bind("DT_0", "Serie");
+            oMatrix.Columns.Item("Col_12").DataBind.Bind("DT_0", "Color");
+            oMatrix.Columns.Item("Col_13").DataBind.Bind("DT_0", "TaxDate");
+            oMatrix.Columns.Item("Col_14").DataBind.Bind("DT_0", "Vendedor");
+            oMatrix.Columns.Item("Col_4").DataBind.Bind("DT_0", "DocCur");
+            oMatrix.Columns.Item("Col_5").DataBind.Bind("DT_0", "Total");
+            oMatrix.Columns.Item("Col_6").DataBind.Bind("DT_0", "Pendiente");
+            oMatrix.Columns.Item("Col_15").DataBind.Bind("DT_0", "Campaña");
+            oMatrix.Columns.Item("Col_17").DataBind.Bind("DT_0", "originID");
             // The matrix is cleared before reloading so that no rows from the previous result
             // remain.
-            mtxDateSearch.Clear();
-            mtxDateSearch.LoadFromDataSource();
-            mtxDateSearch.AutoResizeColumns();
+            oMatrix.Clear();
+            oMatrix.LoadFromDataSource();
+            oMatrix.AutoResizeColumns();
         }
     }
 }

@@ -10,8 +10,6 @@ namespace GenerarFacturas.App
             Menus oMenus = null;
             MenuItem oMenuItem = null;
 
-            oMenus = Globals.SBO_Application.Menus;
-
             MenuCreationParams oCreationPackage = null;
             // This call is outside the try, so a failure here reaches the caller.
             oCreationPackage = Globals.SBO_Application.CreateObject(BoCreatableObjectType.cot_MenuCreationParams);
@@ -48,7 +46,7 @@ namespace GenerarFacturas.App
             {
                 // Any failure, including adding the entry a second time, is only shown briefly in
                 // the status bar and never rethrown, so startup carries on without the menu entry.
-                Globals.SBO_Application.SetStatusBarMessage(er.Message.ToString(), BoMessageTime.bmt_Short, false);
+                Globals.SBO_Application.SetStatusBarMessage(er.Message, BoMessageTime.bmt_Short, false);
             }
         }
     }

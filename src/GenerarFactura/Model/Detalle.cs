@@ -31,15 +31,11 @@ namespace GenerarFacturas.GenerarFactura.Model
             get { return _cod_usuario; }
             set { _cod_usuario = value; }
         }
-        private string _numFactura;
-        /// <summary>
-        /// Stores the invoice number that the backing field is named after; within the file it
-        /// serves as the receipt number.
-        /// </summary>
+        private string _numRecibo;
         public string NumeroRecibo
         {
-            get { return _numFactura; }
-            set { _numFactura = value; }
+            get { return _numRecibo; }
+            set { _numRecibo = value; }
         }
         private string _nomUsuario;
         public string NombreUsuario
