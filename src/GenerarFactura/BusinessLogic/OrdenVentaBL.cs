@@ -59,7 +59,7 @@ namespace GenerarFacturas.GenerarFactura.BusinessLogic
                 {
                     SAPbouiCOM.ComboBox objCbx1 = (SAPbouiCOM.ComboBox)oForm.Items.Item("Item_16").Specific;
                     SAPbouiCOM.ComboBox objCbx2 = (SAPbouiCOM.ComboBox)oForm.Items.Item("Item_19").Specific;
-                    Globals.Query = "SELECT \"U_SYP_NDSD\" as \"Code\", \"U_SYP_NDSD\" as \"Name\" FROM \"@SYP_NUMDOC\" WHERE \"U_SYP_NDTD\" = '" + objCbx1.Value.ToString().Replace("'", "''") + "' ";
+                    Globals.Query = "SELECT \"U_SYP_NDSD\" as \"Code\", \"U_SYP_NDSD\" as \"Name\" FROM \"@SYP_NUMDOC\" WHERE \"U_SYP_NDTD\" = '" + objCbx1.Value.Replace("'", "''") + "' ";
                     OrdenVentaDA.CargarCombo(Globals.Query, objCbx2);
                 }
         }
